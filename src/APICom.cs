@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using Plugin.Geolocator.Abstractions;
+
+namespace GeoSOLVETOR
+{
+    /// <summary>
+    /// Wraps the two remote XML lookups: one turns a position into an address text, the other lists
+    /// nearby caches.
+    /// </summary>
+    class APICom
+    {
+        /// <summary>
+        /// Builds the request from InfoPage.position, not from the parameter, so the shared static
+        /// position has to be set before this is called.
+        /// </summary>
+        public string getAddress(Position position)
+        {
+            //Dotaz na lokaci
+            using (XmlReader reader = XmlReader.Create("https://maps.googleapis.com/maps/api/geocode/xml?&address=" + InfoPage.position.Latitude.ToString().Replace(',', '.') + "," + InfoPage.position.Longitude.ToString().Replace(',', '.')))
+            {
+                while (reader.Read())
+                {
+                    // Only the first formatted_address element is taken; reading once more moves
+                    // onto its text node.
+                    if (reader.IsStartElement() && reader.Name.Equals("formatted_address") )
+                    {
+                        if (reader.Read())
+                            return reader.Value.Trim();
+                    }
+                }
+            }
+
+            // Returned when the response has no formatted_address element.
+            return "Data nebyla získána";
+        }
+
+        public List<Cach> getCachs(Position position)
+        {
+            List<Cach> cachs = new List<Cach>();
+            bool firstEntry = true;
+            string lon = null;
+            string lat = null;
+            string name = null;
+            string id = null;
+            string desc = null;
+
+            // Splitting on ',' assumes a culture with a comma decimal separator; with a dot, Split
+            // gives one element and index 1 throws.
+            string os = position.Latitude.ToString();
+            string des = position.Longitude.ToString();
+
+            //převod z dec na deg, min, dec
+            int oslat = Convert.ToInt32(os.Split(',')[0]);
+            // The minutes sent are the fraction digits times 60 divided by 100 and then by 100000
+            // in integer math, so they depend on how many fraction digits ToString prints.
+            int oslon = (int)((Convert.ToDouble(os.Split(',')[1])/100)*60 ) / 100000;
+            int deslat = Convert.ToInt32(des.Split(',')[0]);
+            int deslon = (int)((Convert.ToDouble(des.Split(',')[1])/100) * 60 ) / 100000;
+
+            // The hemispheres are fixed to N and E, so positions south or west are sent with
+            // positive degrees.
+            using (XmlReader reader = XmlReader.Create("http://www.opencaching.cz/search.php?searchto=searchbydistance&showresult=1&output=XML&sort=byname&f_inactive=1&latNS=N&lat_h=" + oslat + "&lat_min=" + oslon + "&lonEW=E&lon_h=" + deslat + "&lon_min=" + deslon + "&distance=100&unit=km&count=500"))
+            {
+                while (reader.Read())
+                {
+                    if (reader.IsStartElement())
+                    {
+                        switch (reader.Name)
+                        {
+                            // Fields are collected as they stream past, and each cache element
+                            // closes off the previous record. The first cache has nothing before
+                            // it, so it adds nothing.
+                            case "cache":
+                                // Every record uses the last-seen lon, lat, name, id and desc
+                                // values; a field that is missing carries over the value from the
+                                // previous cache.
+                                if (!firstEntry)
+                                    cachs.Add(new Cach(souradniceToDouble(lon), souradniceToDouble(lat), name, Convert.ToInt32(id), desc));
+                                firstEntry = false;
+                                break;
+
+                            case "lon":
+                                if (reader.Read())
+                                    lon = reader.Value.Trim();
+                                break;
+
+                            case "lat":
+                                if (reader.Read())
+                                    lat = reader.Value.Trim();
+                                break;
+
+                            case "name":
+                                if (reader.Read())
+                                    name = reader.Value.Trim();
+                                break;
+                            case "id":
+                                if (reader.Read())
+                                    id = reader.Value.Trim();
+                                break;
+                            case "desc":
+                                if (reader.Read())
+                                    desc = reader.Value.Trim();
+                                break;
+                        }
+
+                    }
+                }
+            }
+            // Flushes the last record, since no later cache element closes it. With zero caches,
+            // lon is still null and souradniceToDouble throws.
+            cachs.Add(new Cach(souradniceToDouble(lon), souradniceToDouble(lat), name, Convert.ToInt32(id), desc));
+            return cachs;
+        }
+        /// <summary>
+        /// Expects text like "X D° M.MMM'": a prefix, a space, whole degrees before '°', then
+        /// decimal minutes. Returns degrees + minutes/60; "N 49° 30.000'" gives 49.5.
+        /// </summary>
+        private double souradniceToDouble(string souradnice)
+        {
+            String[] radds = souradnice.Split('°');
+            double stupne = Convert.ToDouble(radds[0].Split(' ')[1]);
+            radds[1] = radds[1].Replace('.', ',');
+            radds[1] = radds[1].Replace('\'', ' ');
+            radds[1] = radds[1].Trim();
+
+            double minuty = Convert.ToDouble(radds[1]);
+            return stupne + (minuty / 60);
+        }
+
+       
+
+      
+    }
+}
