@@ -18,7 +18,7 @@ namespace GeoSOLVETOR
         public string getAddress(Position position)
         {
             //Dotaz na lokaci
-            using (XmlReader reader = XmlReader.Create("https://maps.googleapis.com/maps/api/geocode/xml?&address=" + InfoPage.position.Latitude.ToString().Replace(',', '.') + "," + InfoPage.position.Longitude.ToString().Replace(',', '.')))
+            using (XmlReader reader = XmlReader.Create(url("https://maps.googleapis.com/maps/api/geocode/xml?&address=" + InfoPage.position.Latitude.ToString().Replace(',', '.') + "," + InfoPage.position.Longitude.ToString().Replace(',', '.'))))
             {
                 while (reader.Read())
                 {
@@ -61,7 +61,7 @@ namespace GeoSOLVETOR
 
             // The hemispheres are fixed to N and E, so positions south or west are sent with
             // positive degrees.
-            using (XmlReader reader = XmlReader.Create("http://www.opencaching.cz/search.php?searchto=searchbydistance&showresult=1&output=XML&sort=byname&f_inactive=1&latNS=N&lat_h=" + oslat + "&lat_min=" + oslon + "&lonEW=E&lon_h=" + deslat + "&lon_min=" + deslon + "&distance=100&unit=km&count=500"))
+            using (XmlReader reader = XmlReader.Create(url("http://www.opencaching.cz/search.php?searchto=searchbydistance&showresult=1&output=XML&sort=byname&f_inactive=1&latNS=N&lat_h=" + oslat + "&lat_min=" + oslon + "&lonEW=E&lon_h=" + deslat + "&lon_min=" + deslon + "&distance=100&unit=km&count=500")))
             {
                 while (reader.Read())
                 {
@@ -113,6 +113,15 @@ namespace GeoSOLVETOR
             cachs.Add(new Cach(souradniceToDouble(lon), souradniceToDouble(lat), name, Convert.ToInt32(id), desc));
             return cachs;
         }
+        /// <summary>
+        /// The setting GEOSOLVETOR_SERVER, when set, replaces the scheme and host of the address.
+        /// </summary>
+        private static string url(string address)
+        {
+            string server = Environment.GetEnvironmentVariable("GEOSOLVETOR_SERVER");
+            return String.IsNullOrEmpty(server) ? address : server.TrimEnd('/') + new Uri(address).PathAndQuery;
+        }
+
         /// <summary>
         /// Expects text like "X D° M.MMM'": a prefix, a space, whole degrees before '°', then
         /// decimal minutes. Returns degrees + minutes/60; "N 49° 30.000'" gives 49.5.

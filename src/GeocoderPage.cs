@@ -37,8 +37,6 @@ namespace GeoSOLVETOR
             Button Now = new Button { Text = "Kde jsem???" };
             StackLayout layout = new StackLayout { Children = { map, Now } };
             Content = layout;
-            // This only catches synchronous throws. Exceptions after the first await in async void
-            // now() are not caught here.
             try
             {
                 now();
@@ -71,28 +69,31 @@ namespace GeoSOLVETOR
         /// </summary>
         public async void now()
         {
-            var locator = CrossGeolocator.Current;
-            locator.DesiredAccuracy = 50;
-            var position = await locator.GetPositionAsync(10000);
-            InfoPage.position = position;
-            map.MoveToRegion(new MapSpan(new Xamarin.Forms.Maps.Position(InfoPage.position.Latitude, InfoPage.position.Longitude), 0.01, 0.01));
-            fillMap();
+            try
+            {
+                var locator = CrossGeolocator.Current;
+                locator.DesiredAccuracy = 50;
+                var position = await locator.GetPositionAsync(10000);
+                InfoPage.position = position;
+                map.MoveToRegion(new MapSpan(new Xamarin.Forms.Maps.Position(InfoPage.position.Latitude, InfoPage.position.Longitude), 0.01, 0.01));
+                fillMap();
+            }
+            catch (Exception e)
+            {
+                await DisplayAlert("Message Received", e.Message, "OK");
+            }
         }
 
         public void fillMap()
         {
             try
             {
-                // On failure the alert is shown, but the request is made again below with no
-                // catch, so the same error can still escape.
                 cachs = apiconnector.getCachs(InfoPage.position);
             }
             catch (Exception e)
             {
                 DisplayAlert("Error Messagee", e.Message, "OK");
             }
-            
-            cachs = apiconnector.getCachs(InfoPage.position);
 
             for (int i = 0; i < cachs.Count; i++)
             {
