@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Plugin.Geolocator.Abstractions;
 
@@ -11,14 +12,10 @@ namespace GeoSOLVETOR
     /// </summary>
     class APICom
     {
-        /// <summary>
-        /// Builds the request from InfoPage.position, not from the parameter, so the shared static
-        /// position has to be set before this is called.
-        /// </summary>
         public string getAddress(Position position)
         {
             //Dotaz na lokaci
-            using (XmlReader reader = XmlReader.Create(url("https://maps.googleapis.com/maps/api/geocode/xml?&address=" + InfoPage.position.Latitude.ToString().Replace(',', '.') + "," + InfoPage.position.Longitude.ToString().Replace(',', '.'))))
+            using (XmlReader reader = XmlReader.Create(url("https://maps.googleapis.com/maps/api/geocode/xml?&address=" + position.Latitude.ToString().Replace(',', '.') + "," + position.Longitude.ToString().Replace(',', '.'))))
             {
                 while (reader.Read())
                 {
@@ -46,18 +43,11 @@ namespace GeoSOLVETOR
             string id = null;
             string desc = null;
 
-            // Splitting on ',' assumes a culture with a comma decimal separator; with a dot, Split
-            // gives one element and index 1 throws.
-            string os = position.Latitude.ToString();
-            string des = position.Longitude.ToString();
-
             //převod z dec na deg, min, dec
-            int oslat = Convert.ToInt32(os.Split(',')[0]);
-            // The minutes sent are the fraction digits times 60 divided by 100 and then by 100000
-            // in integer math, so they depend on how many fraction digits ToString prints.
-            int oslon = (int)((Convert.ToDouble(os.Split(',')[1])/100)*60 ) / 100000;
-            int deslat = Convert.ToInt32(des.Split(',')[0]);
-            int deslon = (int)((Convert.ToDouble(des.Split(',')[1])/100) * 60 ) / 100000;
+            int oslat = (int)position.Latitude;
+            int oslon = (int)((position.Latitude - oslat) * 60);
+            int deslat = (int)position.Longitude;
+            int deslon = (int)((position.Longitude - deslat) * 60);
 
             // The hemispheres are fixed to N and E, so positions south or west are sent with
             // positive degrees.
@@ -108,9 +98,10 @@ namespace GeoSOLVETOR
                     }
                 }
             }
-            // Flushes the last record, since no later cache element closes it. With zero caches,
-            // lon is still null and souradniceToDouble throws.
-            cachs.Add(new Cach(souradniceToDouble(lon), souradniceToDouble(lat), name, Convert.ToInt32(id), desc));
+            // Flushes the last record, since no later cache element closes it; with zero caches
+            // there is none.
+            if (!firstEntry)
+                cachs.Add(new Cach(souradniceToDouble(lon), souradniceToDouble(lat), name, Convert.ToInt32(id), desc));
             return cachs;
         }
         /// <summary>
@@ -130,11 +121,10 @@ namespace GeoSOLVETOR
         {
             String[] radds = souradnice.Split('°');
             double stupne = Convert.ToDouble(radds[0].Split(' ')[1]);
-            radds[1] = radds[1].Replace('.', ',');
             radds[1] = radds[1].Replace('\'', ' ');
             radds[1] = radds[1].Trim();
 
-            double minuty = Convert.ToDouble(radds[1]);
+            double minuty = Convert.ToDouble(radds[1], CultureInfo.InvariantCulture);
             return stupne + (minuty / 60);
         }
 
