@@ -37,10 +37,10 @@ namespace Plugin.Geolocator
             {
                 string[] fix = (Environment.GetEnvironmentVariable("GEOLOCATOR_FIX") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 double[] values = new double[3];
-                for (int i = 0; i < fix.Length && i < 3; i++)
-                    if (!double.TryParse(fix[i], NumberStyles.Float, CultureInfo.InvariantCulture, out values[i]))
-                        fix = new string[0];
-                if (fix.Length < 2 || fix.Length > 3)
+                bool read = fix.Length == 2 || fix.Length == 3;
+                for (int i = 0; i < fix.Length && read; i++)
+                    read = double.TryParse(fix[i], NumberStyles.Float, CultureInfo.InvariantCulture, out values[i]);
+                if (!read)
                     return Task.FromException<Position>(new TimeoutException("No position fix within " + timeoutMilliseconds + " ms."));
                 return Task.FromResult(new Position { Timestamp = DateTimeOffset.Now, Latitude = values[0], Longitude = values[1], Speed = values[2] });
             }
