@@ -43,7 +43,7 @@ namespace GeoSOLVETOR
             if (context.Request.Url.AbsolutePath == "/maps/api/geocode/xml")
             {
                 double[] at = query["address"].Split(',').Select(Number).ToArray();
-                string[] place = Read("places.txt").Where(p => Distance(at[0], at[1], p) <= 20).OrderBy(p => Distance(at[0], at[1], p)).FirstOrDefault();
+                string[] place = Read("places.txt").OrderBy(p => Distance(at[0], at[1], p)).FirstOrDefault(p => Distance(at[0], at[1], p) <= 20);
                 answer = new XElement("GeocodeResponse", new XElement("status", place == null ? "ZERO_RESULTS" : "OK"),
                     place == null ? null : new XElement("result", new XElement("formatted_address", place[2])));
             }
