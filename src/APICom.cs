@@ -44,14 +44,14 @@ namespace GeoSOLVETOR
             string desc = null;
 
             //převod z dec na deg, min, dec
-            int oslat = (int)position.Latitude;
-            int oslon = (int)((position.Latitude - oslat) * 60);
-            int deslat = (int)position.Longitude;
-            int deslon = (int)((position.Longitude - deslat) * 60);
+            int latDegrees = (int)position.Latitude;
+            int latMinutes = (int)((position.Latitude - latDegrees) * 60);
+            int lonDegrees = (int)position.Longitude;
+            int lonMinutes = (int)((position.Longitude - lonDegrees) * 60);
 
             // The hemispheres are fixed to N and E, so positions south or west are sent with
             // positive degrees.
-            using (XmlReader reader = XmlReader.Create(url("http://www.opencaching.cz/search.php?searchto=searchbydistance&showresult=1&output=XML&sort=byname&f_inactive=1&latNS=N&lat_h=" + oslat + "&lat_min=" + oslon + "&lonEW=E&lon_h=" + deslat + "&lon_min=" + deslon + "&distance=100&unit=km&count=500")))
+            using (XmlReader reader = XmlReader.Create(url("http://www.opencaching.cz/search.php?searchto=searchbydistance&showresult=1&output=XML&sort=byname&f_inactive=1&latNS=N&lat_h=" + latDegrees + "&lat_min=" + latMinutes + "&lonEW=E&lon_h=" + lonDegrees + "&lon_min=" + lonMinutes + "&distance=100&unit=km&count=500")))
             {
                 while (reader.Read())
                 {
@@ -119,12 +119,12 @@ namespace GeoSOLVETOR
         /// </summary>
         private double souradniceToDouble(string souradnice)
         {
-            String[] radds = souradnice.Split('°');
-            double stupne = Convert.ToDouble(radds[0].Split(' ')[1]);
-            radds[1] = radds[1].Replace('\'', ' ');
-            radds[1] = radds[1].Trim();
+            String[] parts = souradnice.Split('°');
+            double stupne = Convert.ToDouble(parts[0].Split(' ')[1]);
+            parts[1] = parts[1].Replace('\'', ' ');
+            parts[1] = parts[1].Trim();
 
-            double minuty = Convert.ToDouble(radds[1], CultureInfo.InvariantCulture);
+            double minuty = Convert.ToDouble(parts[1], CultureInfo.InvariantCulture);
             return stupne + (minuty / 60);
         }
 
