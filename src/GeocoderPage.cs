@@ -73,8 +73,7 @@ namespace GeoSOLVETOR
             {
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
-                var position = await locator.GetPositionAsync(10000);
-                InfoPage.position = position;
+                InfoPage.position = await locator.GetPositionAsync(10000);
                 map.MoveToRegion(new MapSpan(new Xamarin.Forms.Maps.Position(InfoPage.position.Latitude, InfoPage.position.Longitude), 0.01, 0.01));
                 fillMap();
             }
@@ -116,7 +115,7 @@ namespace GeoSOLVETOR
                         string des = ((Pin)sender).BindingContext.ToString();
                         if (String.IsNullOrEmpty(des))
                             des = "Popis není k dispozici";
-                        DisplayAlert(((Pin)sender).Label.ToString(), des, "OK");
+                        DisplayAlert(((Pin)sender).Label, des, "OK");
 
                     }
                     catch (Exception exc)
@@ -131,7 +130,7 @@ namespace GeoSOLVETOR
            
         }
 
-        void c(object sender, EventArgs e)
+        void nowClicked(object sender, EventArgs e)
         {
             try
             {
