@@ -11,7 +11,7 @@ namespace GeoSOLVETOR
 	/// </summary>
 	public class InfoPage : ContentPage
 	{
-		Label label1;
+		Label positionLabel;
         /// <summary>
         /// Null until the first fix succeeds; GeocoderPage and APICom read it.
         /// </summary>
@@ -19,12 +19,12 @@ namespace GeoSOLVETOR
 
         public InfoPage()
 		{
-			label1 = new Label { Text = "Čekejte, data budou načtena..." };
-			var layout = new StackLayout { Children = { label1 } };
+			positionLabel = new Label { Text = "Čekejte, data budou načtena..." };
+			var layout = new StackLayout { Children = { positionLabel } };
 			Content = layout;
 
             //Časovač na 15 vteřin
-            Device.StartTimer(new TimeSpan(0, 0, 15), j);
+            Device.StartTimer(new TimeSpan(0, 0, 15), onTimer);
 
 
             
@@ -38,7 +38,7 @@ namespace GeoSOLVETOR
                 // Same accuracy and timeout as GeocoderPage.now.
                 var position = await locator.GetPositionAsync(10000);
                 InfoPage.position = position;
-                label1.Text = "Timestamp:\n" + position.Timestamp + "\nLatitude:\n" + position.Latitude.ToString() + "\nLongitude:\n" + position.Longitude + "\nSpeed:\n" + position.Speed;
+                positionLabel.Text = "Timestamp:\n" + position.Timestamp + "\nLatitude:\n" + position.Latitude + "\nLongitude:\n" + position.Longitude + "\nSpeed:\n" + position.Speed;
             }
             catch (Exception exc)
             {
@@ -49,7 +49,7 @@ namespace GeoSOLVETOR
         /// The timer callback. Returning true keeps the 15 s timer repeating. Because now() is
         /// async void, only synchronous failures reach this catch.
         /// </summary>
-        private bool j()
+        private bool onTimer()
         {
             try
             {
